@@ -11,7 +11,7 @@ namespace GarreRex
         internal string key { get; set; }
         internal string userID { get; set; }
 
-        private string serverAddress = "203.0.113.10";
+        private string serverAddress = Environment.GetEnvironmentVariable("SPEECHONE_SERVER") ?? "203.0.113.10";
         private int port = 8000;
         
         public IntelliConference intelliConference;
@@ -83,6 +83,7 @@ namespace GarreRex
             key = credKey;
             userID = email;
             IOClient = new Client(getServerURL());
+            IOClient.Error += IOClient_Error;
             setListeners();
         }
 
