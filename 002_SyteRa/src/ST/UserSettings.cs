@@ -1,0 +1,12 @@
+namespace ST.Common.Lib
+{
+    /// <summary>
+    /// The saved credentials, written to and read from UserSettings.json.
+    /// </summary>
+    public class UserSettings
+    {
+        public string UserName { get; set; }
+
+        public string PassWord { get; set; }
+    }
+}
