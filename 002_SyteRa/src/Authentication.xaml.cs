@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -72,6 +73,7 @@ namespace SyteRa
             on_LoginComplete += new onLoginComplete(Authentication_on_LoginComplete);
             facebookBrowser.Navigated += facebookBrowser_Navigated;
             facebookBrowser.MessageHook += webBrowser_MessageHook;
+            GooglePlusBrowser.LoadCompleted += GooglePlusBrowser_LoadCompleted;
             LoadCredentials();
             if (uSettings != null)
             {
@@ -169,6 +171,8 @@ namespace SyteRa
                         gridtimer1.Visibility = System.Windows.Visibility.Visible;
                         string directory = System.IO.Path.GetTempPath();
                         ImageFilename = directory + "\\" + uSettings.UserName;
+                        user = this.IMTxtBox.Text;
+                        password = this.PasswordTxtBox.Password;
                         if (!bimage)
                         {
                             ThreadStart threadStart = () =>
@@ -180,9 +184,6 @@ namespace SyteRa
 
                             tcs = new TaskCompletionSource<bool>();
                             DoEnableDisableControl(false);
-
-                            user = this.IMTxtBox.Text;
-                            password = this.PasswordTxtBox.Password;
 
                             IMTxtBox.IsEnabled = true;
                             PasswordTxtBox.IsEnabled = true;
@@ -240,8 +241,6 @@ namespace SyteRa
         {
             try
             {
-                ThreadStart threadStart = null;
-                ThreadStart threadStarty = null;
                 facebookBrowser.Visibility = System.Windows.Visibility.Hidden;
                 SignINBtn.IsEnabled = false;
                 string accessToken = GetAccessToken(oauthResult);
@@ -250,77 +249,13 @@ namespace SyteRa
                 var id = string.Empty;
                 var lastname = string.Empty;
                 var email = string.Empty;
-                var username = string.Empty;
                 var gender = string.Empty;
                 firstname = result.first_name;
                 id = result.id;
                 lastname = result.last_name;
                 email = result.email;
                 gender = result.gender;
-                username = string.Empty;
-                var unikey = RandomUnikeyGenerator();
-                var fbExists = await IsUserEmailAlreadyExists($"http://userservice.example/REST/RequestHandler/IsEmailExist?key={ AppConstants.AppKey_NewDB }&email=" + email);
-                if (fbExists)
-                {
-                    var unifiedId = await FetchUserId($"http://userservice.example/REST/RequestHandler/FetchUjid?key=YOUR_LOOKUP_KEY&email=" + email);
-                    GlobalSettings.UserId = unifiedId;
-                    GlobalSettings.Password = id;
-                    var mainWindow = new MainWindow();
-                    mainWindow.Show();
-                    this.Close();
-                    return;
-                }
-
-                bool user = await IsUserDataAlreadyExists($"http://userservice.example/REST/RequestHandler/IsUserExist?key={ AppConstants.AppKey_NewDB }&ujid=" + firstname);
-                if (user)
-                {
-                    using (MD5 md5Hash = MD5.Create())
-                    {
-                        username = GetMd5Hash(md5Hash, email);
-                    }
-
-                }
-                else
-                {
-                    username = firstname;
-                }
-
-                string infusionsoftExists = await IsEmailAlreadyExistsOnInfusionSoft(email);
-                String sfId = infusionsoftExists;
-                var InfusionsoftContactId = string.IsNullOrEmpty(sfId) ? 0 : Convert.ToInt32(sfId);
-                if (!string.IsNullOrEmpty(sfId))
-                {
-                    var itemdeleted = await DeleteInfusionRecord(InfusionsoftContactId);
-                    if (itemdeleted)
-                    {
-                        ThreadStart threadStart1 = threadStart ?? (threadStart = () => { AddUser(firstname, username, email, id); });
-                        var thread = new Thread(threadStart1);
-                        thread.Start();
-
-                    }
-                }
-                else
-                {
-                    ThreadStart threadStart1 = threadStarty ?? (threadStarty = () => { AddUser(firstname, username, email, id); });
-                    var thread = new Thread(threadStart1);
-                    thread.Start();
-
-                }
-                var isUserAddedToUnified = await AddUserToUnified(email, id, unikey, username, firstname, lastname, gender);
-                if (isUserAddedToUnified)
-                {
-                    GlobalSettings.UserId = username;
-                    GlobalSettings.Password = id;
-                    var mainWindow = new MainWindow();
-                    mainWindow.Show();
-                    this.Close();
-                }
-                else
-                {
-                    SignINBtn.IsEnabled = true;
-                    MessageBox.Show("Login failed. Try to create an account");
-                }
-
+                await SignInUser(id, firstname, lastname, email, gender);
             }
             catch (Exception ex)
             {
@@ -328,6 +263,78 @@ namespace SyteRa
                 SignINBtn.IsEnabled = true;
             }
 
+        }
+
+        /// <summary>
+        /// Signs in a user that Facebook or Google has given, creating the account on first sign-in.
+        /// </summary>
+        async private Task SignInUser(string id, string firstname, string lastname, string email, string gender)
+        {
+            ThreadStart threadStart = null;
+            ThreadStart threadStarty = null;
+            var username = string.Empty;
+            var unikey = RandomUnikeyGenerator();
+            var fbExists = await IsUserEmailAlreadyExists($"http://userservice.example/REST/RequestHandler/IsEmailExist?key={ AppConstants.AppKey_NewDB }&email=" + email);
+            if (fbExists)
+            {
+                var unifiedId = await FetchUserId($"http://userservice.example/REST/RequestHandler/FetchUjid?key=YOUR_LOOKUP_KEY&email=" + email);
+                GlobalSettings.UserId = unifiedId;
+                GlobalSettings.Password = id;
+                var mainWindow = new MainWindow();
+                mainWindow.Show();
+                this.Close();
+                return;
+            }
+
+            bool user = await IsUserDataAlreadyExists($"http://userservice.example/REST/RequestHandler/IsUserExist?key={ AppConstants.AppKey_NewDB }&ujid=" + firstname);
+            if (user)
+            {
+                using (MD5 md5Hash = MD5.Create())
+                {
+                    username = GetMd5Hash(md5Hash, email);
+                }
+
+            }
+            else
+            {
+                username = firstname;
+            }
+
+            string infusionsoftExists = await IsEmailAlreadyExistsOnInfusionSoft(email);
+            String sfId = infusionsoftExists;
+            var InfusionsoftContactId = string.IsNullOrEmpty(sfId) ? 0 : Convert.ToInt32(sfId);
+            if (!string.IsNullOrEmpty(sfId))
+            {
+                var itemdeleted = await DeleteInfusionRecord(InfusionsoftContactId);
+                if (itemdeleted)
+                {
+                    ThreadStart threadStart1 = threadStart ?? (threadStart = () => { AddUser(firstname, username, email, id); });
+                    var thread = new Thread(threadStart1);
+                    thread.Start();
+
+                }
+            }
+            else
+            {
+                ThreadStart threadStart1 = threadStarty ?? (threadStarty = () => { AddUser(firstname, username, email, id); });
+                var thread = new Thread(threadStart1);
+                thread.Start();
+
+            }
+            var isUserAddedToUnified = await AddUserToUnified(email, id, unikey, username, firstname, lastname, gender);
+            if (isUserAddedToUnified)
+            {
+                GlobalSettings.UserId = username;
+                GlobalSettings.Password = id;
+                var mainWindow = new MainWindow();
+                mainWindow.Show();
+                this.Close();
+            }
+            else
+            {
+                SignINBtn.IsEnabled = true;
+                MessageBox.Show("Login failed. Try to create an account");
+            }
         }
 
         async private Task<String> IsUserAlreadyExistsOnInfusionSoft(String email)
@@ -670,7 +677,7 @@ namespace SyteRa
         {
             if (facebookBrowser.CanGoBack)
             {
-
+                facebookBrowser.GoBack();
             }
         }
 
@@ -692,6 +699,57 @@ namespace SyteRa
 
         private void OnClick_GoogleLogin(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                var url = "https://accounts.google.com/o/oauth2/auth?client_id=" + GoogleClientId + "&redirect_uri=" + GoogleCallbackUrl + "&response_type=code&scope=email%20profile";
+                GooglePlusBrowser.Visibility = System.Windows.Visibility.Visible;
+                GooglePlusBrowser.Navigate(url);
+                SignINBtn.IsEnabled = false;
+            }
+            catch (Exception ex)
+            {
+                SignINBtn.IsEnabled = true;
+            }
+        }
+
+        /// <summary>
+        /// Google's out-of-band callback shows the code in the page title, "Success code=...".
+        /// </summary>
+        async private void GooglePlusBrowser_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            string title = GooglePlusBrowser.Document == null ? string.Empty : ((dynamic)GooglePlusBrowser.Document).title;
+            if (!title.Contains("Success code="))
+            {
+                return;
+            }
+            try
+            {
+                GooglePlusBrowser.Visibility = System.Windows.Visibility.Hidden;
+                var code = title.Substring(title.IndexOf("code=") + "code=".Length);
+                var serializer = new JavaScriptSerializer();
+                Dictionary<string, object> result;
+                using (var client = new HttpClient())
+                {
+                    var response = await client.PostAsync("https://accounts.google.com/o/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        { "code", code },
+                        { "client_id", GoogleClientId },
+                        { "client_secret", GoogleClientSecret },
+                        { "redirect_uri", GoogleCallbackUrl },
+                        { "grant_type", "authorization_code" }
+                    }));
+                    var token = serializer.Deserialize<Dictionary<string, object>>(await response.Content.ReadAsStringAsync());
+                    result = serializer.Deserialize<Dictionary<string, object>>(await client.GetStringAsync("https://www.googleapis.com/oauth2/v1/userinfo?access_token=" + token["access_token"]));
+                }
+                // A field the reply leaves out, such as gender, reads as null.
+                Func<string, string> field = name => result.ContainsKey(name) ? result[name] as string : null;
+                await SignInUser(field("id"), field("given_name"), field("family_name"), field("email"), field("gender"));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Login failed. Try to create an account");
+                SignINBtn.IsEnabled = true;
+            }
         }
 
         public static string GetLoginUrl()
