@@ -57,8 +57,8 @@ namespace SocketIOClient
         }
 
         /// <summary>
-        /// "connect" and "disconnect" are the connection's own events; any other name is an event
-        /// sent by the server.
+        /// "connect" and "disconnect" are the connection's own events, "disconnect" only for a
+        /// disconnection not made by Close(); any other name is an event sent by the server.
         /// </summary>
         public void On(string name, Action<Message> handler)
         {
@@ -68,7 +68,13 @@ namespace SocketIOClient
             }
             else if (name == "disconnect")
             {
-                socket.OnDisconnected += (sender, reason) => handler(null);
+                socket.OnDisconnected += (sender, reason) =>
+                {
+                    if (reason != DisconnectReason.IOClientDisconnect)
+                    {
+                        handler(null);
+                    }
+                };
             }
             else
             {

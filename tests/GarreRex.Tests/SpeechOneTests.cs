@@ -56,6 +56,7 @@ namespace GarreRex.Tests
             {
             }
             Assert.Equal("disconnect", next);
+            Assert.Null(recorder.Next(2));
         }
 
         [Fact]
