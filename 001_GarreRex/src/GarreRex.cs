@@ -18,7 +18,7 @@ namespace GarreRex
         public RemoteMicrophone remoteMicrophone;
 
         internal Client IOClient;
-        private bool isSSL;
+        private bool isSSL = Environment.GetEnvironmentVariable("SPEECHONE_SSL") != "false";
         internal bool isConnected;
 
         public delegate void ConnectHandler(SpeechOne client, EventArgs e);

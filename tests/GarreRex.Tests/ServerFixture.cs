@@ -8,7 +8,8 @@ using GarreRex;
 namespace GarreRex.Tests
 {
     /// <summary>
-    /// Runs the SpeechOne stand-in (stubs/speechone-server) for the tests and points SpeechOne at it.
+    /// Runs the SpeechOne stand-in (stubs/speechone-server) for the tests and points SpeechOne at it,
+    /// over plain HTTP as the stand-in serves.
     /// </summary>
     public class ServerFixture : IDisposable
     {
@@ -32,6 +33,7 @@ namespace GarreRex.Tests
             server.BeginOutputReadLine();
             listening.Wait(TimeSpan.FromSeconds(20));
             Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.1");
+            Environment.SetEnvironmentVariable("SPEECHONE_SSL", "false");
         }
 
         public void Dispose()

@@ -1,4 +1,7 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using GarreRex;
 using Xunit;
 using static GarreRex.Tests.Recorder;
@@ -147,6 +150,38 @@ namespace GarreRex.Tests
 
             Assert.False(speechOne.isOpen());
             Assert.StartsWith("error Cannot connect", recorder.Next());
+        }
+
+        [Fact]
+        public void ConnectOpensATlsConnectionUnlessTurnedOff()
+        {
+            var listener = new TcpListener(IPAddress.Parse("127.0.0.3"), 8000);
+            listener.Start();
+            Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.3");
+            Environment.SetEnvironmentVariable("SPEECHONE_SSL", null);
+            SpeechOne speechOne;
+            try
+            {
+                speechOne = new SpeechOne(Email, Key);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.1");
+                Environment.SetEnvironmentVariable("SPEECHONE_SSL", "false");
+            }
+            var firstByte = Task.Run(() =>
+            {
+                using (var connection = listener.AcceptTcpClient())
+                {
+                    return connection.GetStream().ReadByte();
+                }
+            });
+
+            speechOne.connect();
+
+            // A TLS handshake record, where plain HTTP would start with "GET".
+            Assert.Equal(0x16, firstByte.Result);
+            listener.Stop();
         }
 
         [Fact]
