@@ -274,10 +274,10 @@ namespace SyteRa
             ThreadStart threadStarty = null;
             var username = string.Empty;
             var unikey = RandomUnikeyGenerator();
-            var fbExists = await IsUserEmailAlreadyExists($"http://userservice.example/REST/RequestHandler/IsEmailExist?key={ AppConstants.AppKey_NewDB }&email=" + email);
+            var fbExists = await IsUserEmailAlreadyExists($"http://userservice.example/REST/RequestHandler/IsEmailExist?key={ AppConstants.AppKey_NewDB }&email=" + HttpUtility.UrlEncode(email));
             if (fbExists)
             {
-                var unifiedId = await FetchUserId($"http://userservice.example/REST/RequestHandler/FetchUjid?key=YOUR_LOOKUP_KEY&email=" + email);
+                var unifiedId = await FetchUserId($"http://userservice.example/REST/RequestHandler/FetchUjid?key=YOUR_LOOKUP_KEY&email=" + HttpUtility.UrlEncode(email));
                 GlobalSettings.UserId = unifiedId;
                 GlobalSettings.Password = id;
                 var mainWindow = new MainWindow();
@@ -344,7 +344,7 @@ namespace SyteRa
                 var xmlResultAsString = "";
                 var retQuery = "";
 
-                var xml = "<methodCall><methodName>DataService.query</methodName><params><param><value><string>" + AppConstants.Apikey_infusionsoft + "</string></value></param><param><value><string>Contact</string></value></param><param> <value><int>1</int></value> </param> <param> <value><int>0</int></value></param><param> <value><struct>  <member><name>email</name>   <value><string>" + email + "</string></value> </member></struct></value></param><param><value><array> <data> <value><string>Id</string></value></data> </array></value></param></params></methodCall>";
+                var xml = "<methodCall><methodName>DataService.query</methodName><params><param><value><string>" + AppConstants.Apikey_infusionsoft + "</string></value></param><param><value><string>Contact</string></value></param><param> <value><int>1</int></value> </param> <param> <value><int>0</int></value></param><param> <value><struct>  <member><name>email</name>   <value><string>" + System.Security.SecurityElement.Escape(email) + "</string></value> </member></struct></value></param><param><value><array> <data> <value><string>Id</string></value></data> </array></value></param></params></methodCall>";
                 using (var client = new System.Net.Http.HttpClient())
                 {
                     var request = new System.Net.Http.HttpRequestMessage(HttpMethod.Post, "https://crm.example:443/api/xmlrpc");
@@ -434,7 +434,7 @@ namespace SyteRa
             try
             {
                 var xmlResultAsString = "";
-                var query = "http://userservice.example/REST/RequestHandler/GarreRexDesktop?key=YOUR_REGISTRATION_KEY&email=" + email + "&password=" + password + "&unikey=" + unikey + "&ujid=" + ujid + "&firstname=" + firstname + "&lastname=" + lastname + "&gender=" + gender;
+                var query = "http://userservice.example/REST/RequestHandler/GarreRexDesktop?key=YOUR_REGISTRATION_KEY&email=" + HttpUtility.UrlEncode(email) + "&password=" + password + "&unikey=" + unikey + "&ujid=" + ujid + "&firstname=" + firstname + "&lastname=" + lastname + "&gender=" + gender;
                 using (var client = new System.Net.Http.HttpClient())
                 {
                     HttpRequestMessage requestA = new HttpRequestMessage(HttpMethod.Get, new Uri(query));
@@ -485,7 +485,7 @@ namespace SyteRa
               + AppConstants.Apikey_infusionsoft + "</string></value></param><param>"
               + "<value><struct><member><name>FirstName</name><value><string>" + fname + "</string></value></member>"
               + "<member><name>Username</name><value><string>" + username + "</string></value></member>"
-              + "<member><name>Email</name><value><string>" + email + "</string></value></member>"
+              + "<member><name>Email</name><value><string>" + System.Security.SecurityElement.Escape(email) + "</string></value></member>"
               + "<member><name>Password</name><value><string>" + pass + "</string></value></member></struct>"
               + "</value></param></params></methodCall>";
                 using (var client = new System.Net.Http.HttpClient())
@@ -520,7 +520,7 @@ namespace SyteRa
                 var xmlResultAsString = "";
                 var retQuery = "";
 
-                var xml = "<methodCall><methodName>DataService.query</methodName><params><param><value><string>" + AppConstants.Apikey_infusionsoft + "</string></value></param><param><value><string>Contact</string></value></param><param> <value><int>1</int></value> </param> <param> <value><int>0</int></value></param><param> <value><struct>  <member><name>email</name>   <value><string>" + email + "</string></value> </member></struct></value></param><param><value><array> <data> <value><string>Id</string></value></data> </array></value></param></params></methodCall>";
+                var xml = "<methodCall><methodName>DataService.query</methodName><params><param><value><string>" + AppConstants.Apikey_infusionsoft + "</string></value></param><param><value><string>Contact</string></value></param><param> <value><int>1</int></value> </param> <param> <value><int>0</int></value></param><param> <value><struct>  <member><name>email</name>   <value><string>" + System.Security.SecurityElement.Escape(email) + "</string></value> </member></struct></value></param><param><value><array> <data> <value><string>Id</string></value></data> </array></value></param></params></methodCall>";
                 using (var client = new System.Net.Http.HttpClient())
                 {
                     var request = new System.Net.Http.HttpRequestMessage(HttpMethod.Post, "https://crm.example:443/api/xmlrpc");
@@ -782,6 +782,7 @@ namespace SyteRa
                 if (jsonstring != null)
                 {
                     uSettings = serializer.Deserialize<ST.Common.Lib.UserSettings>(jsonstring);
+                    uSettings.PassWord = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(uSettings.PassWord), null, DataProtectionScope.CurrentUser));
                 }
             }
             catch (Exception ex)
@@ -793,9 +794,13 @@ namespace SyteRa
         {
             try
             {
+                if (pwdChkbox.IsChecked != true)
+                {
+                    return;
+                }
                 ST.Common.Lib.UserSettings xSetting = new ST.Common.Lib.UserSettings();
                 xSetting.UserName = this.IMTxtBox.Text;
-                xSetting.PassWord = this.PasswordTxtBox.Password;
+                xSetting.PassWord = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(this.PasswordTxtBox.Password), null, DataProtectionScope.CurrentUser));
                 string currentdirectory = System.IO.Directory.GetCurrentDirectory();
                 string credentialFile = currentdirectory + "\\UserSettings.json";
                 if (File.Exists(credentialFile))
@@ -1004,7 +1009,7 @@ namespace SyteRa
                 var result = container.GetBlockBlobReference(filename).Exists();
                 if (result)
                 {
-                    using (Stream file = System.IO.File.OpenWrite(file_Path))
+                    using (Stream file = System.IO.File.Create(file_Path))
                     {
                         blockBlob.DownloadToStream(file);
                         file.Close();
@@ -1035,11 +1040,12 @@ namespace SyteRa
                 {
                     password = this.uSettings.PassWord ;
                 }
-                var uri = "http://userservice.example/REST/RequestHandler/CheckUserExist?key=YOUR_LOOKUP_KEY&ujid=" + userid + "&password=" + password;
+                var uri = "https://userservice.example/REST/RequestHandler/CheckUserExist?key=YOUR_LOOKUP_KEY&ujid=" + HttpUtility.UrlEncode(userid) + "&password=" + HttpUtility.UrlEncode(password);
                 var webRequest = WebRequest.Create(uri) as HttpWebRequest;
                 var webResponse = webRequest.GetResponse();
                 var strmRdr = new System.IO.StreamReader(webResponse.GetResponseStream());
                 var sResult = strmRdr.ReadToEnd();
+                webResponse.Close();
                 if (sResult.Contains("0"))
                 {
                     MessageBox.Show("Login Failed! Try again");
@@ -1050,7 +1056,7 @@ namespace SyteRa
             }
             catch (Exception ex)
             {
-                on_LoginComplete("success");
+                on_LoginComplete("failed");
             }
         }
 
@@ -1104,6 +1110,7 @@ namespace SyteRa
                 this.btnCreateAcc.IsEnabled = false;
                 this.btnForgetPassword.IsEnabled = false;
                 Thread thread = new Thread(() => { UpdateProfilePicture(true, user); });
+                thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
             }
         }

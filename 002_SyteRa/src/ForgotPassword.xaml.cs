@@ -138,7 +138,7 @@ namespace SyteRa
             }
             catch (Exception ex)
             {
-                throw;
+                System.Windows.MessageBox.Show("Mail could not be sent, Try again");
             }
         }
 

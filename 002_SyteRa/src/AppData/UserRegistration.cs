@@ -27,9 +27,9 @@ namespace SyteRa.AppData
 
         async public Task AddUser(string fname,string username,string email,string pass,string phonenumber) {
 
+            string responseText = "", content = "";
             try
             {
-                string responseText = "", content = "";
 
 
                 // User fields pass through SecurityElement.Escape so characters like < or & stay
@@ -63,14 +63,14 @@ namespace SyteRa.AppData
 
                 }
                 Thread.Sleep(50000);
-                // A handler must already be attached, since the event is raised directly.
-                on_OnCompleteRegistration(responseText);
             }
             catch 
             {
                 // Any exception, including a non-XML reply, is reported as null.
-                on_OnCompleteRegistration(null);
+                responseText = null;
             }
+            // Raised once, outside the try, so a handler's own exception is not reported as a failure too.
+            on_OnCompleteRegistration?.Invoke(responseText);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace ST.Core.Common
                 var blockBlob = storageAccount.CreateCloudBlobClient().GetContainerReference(containerName).GetBlockBlobReference(filename);
                 if (blockBlob.Exists())
                 {
-                    using (Stream file = System.IO.File.OpenWrite(file_Path))
+                    using (Stream file = System.IO.File.Create(file_Path))
                     {
                         blockBlob.DownloadToStream(file);
                     }

@@ -1,7 +1,8 @@
 namespace ST.Common.Lib
 {
     /// <summary>
-    /// The saved credentials, written to and read from UserSettings.json.
+    /// The saved credentials, written to and read from UserSettings.json, the password protected
+    /// for the current Windows user.
     /// </summary>
     public class UserSettings
     {
