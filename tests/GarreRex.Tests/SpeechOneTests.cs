@@ -23,6 +23,24 @@ namespace GarreRex.Tests
             return speechOne;
         }
 
+        /// <summary>
+        /// A SpeechOne made with other settings than the fixture's, which are put back at once.
+        /// </summary>
+        private static SpeechOne CreatedWith(string server, string ssl)
+        {
+            Environment.SetEnvironmentVariable("SPEECHONE_SERVER", server);
+            Environment.SetEnvironmentVariable("SPEECHONE_SSL", ssl);
+            try
+            {
+                return new SpeechOne(Email, Key);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.1");
+                Environment.SetEnvironmentVariable("SPEECHONE_SSL", "false");
+            }
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -134,16 +152,7 @@ namespace GarreRex.Tests
         [Fact]
         public void AConnectionErrorReachesOnErrorThroughTheCredentialsConstructor()
         {
-            Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.2");
-            SpeechOne speechOne;
-            try
-            {
-                speechOne = new SpeechOne(Email, Key);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.1");
-            }
+            var speechOne = CreatedWith("127.0.0.2", "false");
             var recorder = new Recorder(speechOne);
 
             speechOne.connect();
@@ -157,18 +166,7 @@ namespace GarreRex.Tests
         {
             var listener = new TcpListener(IPAddress.Parse("127.0.0.3"), 8000);
             listener.Start();
-            Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.3");
-            Environment.SetEnvironmentVariable("SPEECHONE_SSL", null);
-            SpeechOne speechOne;
-            try
-            {
-                speechOne = new SpeechOne(Email, Key);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("SPEECHONE_SERVER", "127.0.0.1");
-                Environment.SetEnvironmentVariable("SPEECHONE_SSL", "false");
-            }
+            var speechOne = CreatedWith("127.0.0.3", null);
             var firstByte = Task.Run(() =>
             {
                 using (var connection = listener.AcceptTcpClient())
